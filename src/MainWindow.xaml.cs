@@ -69,14 +69,13 @@ namespace Modpack_Launcher {
       try {
         if(OffLBox.SelectedItem != null) {
           ListBoxItem tmp = (ListBoxItem)OffLBox.SelectedItem;
-          // The item is moved in the list before the file move, so a failed move leaves the list
-          // out of step with the folders.
-          OffLBox.Items.Remove(tmp);
-          OnLBox.Items.Add(tmp);
           // The entry is found by display name, so two mods with the same name resolve to the
           // first one.
           string file = mods.Find(x => x.name == (string)tmp.Content).file;
+          // The file is moved before the list item, so a failed move leaves the list as it was.
           File.Move(mcdir + "\\mods\\off\\" + file, mcdir + "\\mods\\" + file);
+          OffLBox.Items.Remove(tmp);
+          OnLBox.Items.Add(tmp);
         }
       }
       catch(Exception exception) {
@@ -88,10 +87,10 @@ namespace Modpack_Launcher {
       try {
         if(OnLBox.SelectedItem != null) {
           ListBoxItem tmp = (ListBoxItem)OnLBox.SelectedItem;
-          OnLBox.Items.Remove(tmp);
-          OffLBox.Items.Add(tmp);
           string file = mods.Find(x => x.name == (string)tmp.Content).file;
           File.Move(mcdir + "\\mods\\" + file, mcdir + "\\mods\\off\\" + file);
+          OnLBox.Items.Remove(tmp);
+          OffLBox.Items.Add(tmp);
         }
       }
       catch(Exception exception) {
@@ -126,7 +125,7 @@ namespace Modpack_Launcher {
             }
             v = (new Regex("inheritsFrom\": \"(.*)\"")).Match(json).Groups[1].Value;
           } while(v != string.Empty);
-          System.Diagnostics.Process.Start(JavaBox.Text, "-XX:HeapDumpPath=MojangTricksIntelDriversForPerformance_javaw.exe_minecraft.exe.heapdump " + QuoteArgument("-Xmx" + RamBox.Text + "M") + " -Djava.library.path=\"" + mcdir + "\\versions\\" + version + '\\' + version + "-natives\" -cp \"" +
+          System.Diagnostics.Process.Start(JavaBox.Text, "-XX:HeapDumpPath=MojangTricksIntelDriversForPerformance_javaw.exe_minecraft.exe.heapdump " + QuoteArgument("-Xmx" + RamSlider.Value + "M") + " -Djava.library.path=\"" + mcdir + "\\versions\\" + version + '\\' + version + "-natives\" -cp \"" +
             string.Join(";", classPaths) + "\" net.minecraft.launchwrapper.Launch --tweakClass com.mumfrey.liteloader.launch.LiteLoaderTweaker --username " + QuoteArgument(NameBox.Text) + " --uuid {} --accessToken FML --userProperties {} --userType legacy --version " +
             version + " --gameDir \"" + mcdir + "\" --assetsDir \"" + mcdir + @"\assets"" --assetIndex 1.7.10 --tweakClass cpw.mods.fml.common.launcher.FMLTweaker");
         }
@@ -150,7 +149,7 @@ namespace Modpack_Launcher {
       try {
         if(RamBox.Text != RamSlider.Value.ToString()) {
           // The value must parse as a ushort, so text that is not a number, or is over 65535, is
-          // ignored.
+          // ignored: the slider keeps its last value, and Play hands that to Java.
           RamSlider.Value = ushort.Parse(RamBox.Text);
         }
       }
